@@ -583,12 +583,10 @@ namespace pelretix.Apps.FolderOptionsExpress
         /// <returns>Image instance.</returns>
         private Image LoadEmbeddedImage(string name)
         {
-            using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("pelretix.Apps.FolderOptionsExpress.Embedded_Images." + name))
-            {
-                // GDI+ images need their stream open for their lifetime, and here it is closed on
-                // return.
-                return Image.FromStream(stream);
-            }
+            // GDI+ images need their stream open for their lifetime, so the stream is left open
+            // for the returned image.
+            Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("pelretix.Apps.FolderOptionsExpress.Embedded_Images." + name);
+            return Image.FromStream(stream);
         }
 
         /// <summary>
