@@ -171,5 +171,33 @@ namespace pelretix.Tests
             Assert.Equal(4, GetValue(Explorer, "ShowDriveLettersFirst"));
             Assert.Equal(new[] { false, false, false, true }, driveLetters.DropDown.Items.Cast<FolderOptionMenuItem>().Select(i => ((SelectedFolderOptionItem)i.Option).Checked));
         }
+
+        [Fact]
+        public void ABinaryChoiceReadsItsDefaultUntilWrittenAndIsWrittenAsBytes()
+        {
+            StartTray(Settings.Default.SelectedFolderOptionsNames);
+            SelectedFolderOption mask = new SelectedFolderOption { Name = "Mask", RegistryPath = Explorer, RegistryName = "Mask", RegistryKind = RegistryValueKind.Binary, DefaultValue = "0400" };
+            mask.Items.Add(new SelectedFolderOptionItem { Name = "Mask_1", Value = "0100" });
+            mask.Items.Add(new SelectedFolderOptionItem { Name = "Mask_4", Value = "0400" });
+            FolderOptionsContainer container = new FolderOptionsContainer { Name = "Binary" };
+            container.Items.Add(mask);
+            Field<List<FolderOptionsContainer>>("_options").Add(container);
+            typeof(TaskTray).GetMethod("InitializeOptionMenuItems", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this.Tray, null);
+            FolderOptionMenuItem menu = Field<List<FolderOptionMenuItem>>("_optionMenuItems").Last();
+            FolderOptionMenuItem choices = Item(menu, "Mask");
+
+            // The key is absent, then the value.
+            Open(menu);
+            Assert.True(Checked(choices, "Mask_4"));
+            SetValue(Explorer, "Other", 1);
+            Open(menu);
+            Assert.True(Checked(choices, "Mask_4"));
+
+            Item(choices, "Mask_1").PerformClick();
+            Assert.Equal(new byte[] { 1, 0 }, GetValue(Explorer, "Mask"));
+            Open(menu);
+            Assert.True(Checked(choices, "Mask_1"));
+            Assert.False(Checked(choices, "Mask_4"));
+        }
     }
 }

@@ -102,7 +102,7 @@ namespace pelretix.Apps.FolderOptionsExpress
 			get
 			{
 				var ver = Assembly.GetExecutingAssembly().GetName().Version;
-				return string.Format("{0}.{1}.{2}", ver.Major, ver.Minor, ver.Revision);
+				return string.Format("{0}.{1}.{2}", ver.Major, ver.Minor, ver.Build);
 			}
 		}
 
@@ -115,11 +115,13 @@ namespace pelretix.Apps.FolderOptionsExpress
 				{
 					// Any failure, including a missing Run key or denied access, reads as not
 					// registered.
-					return
-						Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false)
-						.GetValueNames()
-						.Where(v => v == _RunRegistryName)
-						.FirstOrDefault() != null;
+					using (var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false))
+					{
+						return
+							key.GetValueNames()
+							.Where(v => v == _RunRegistryName)
+							.FirstOrDefault() != null;
+					}
 				}
 				catch
 				{
@@ -129,17 +131,18 @@ namespace pelretix.Apps.FolderOptionsExpress
 			set
 			{
 				// Opened writable; failures here are not caught and reach the caller.
-				var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-
-				if (value == true)
+				using (var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
 				{
-					// The "/tray" argument matches what StartApplication expects at logon.
-					key.SetValue(_RunRegistryName, System.Windows.Forms.Application.ExecutablePath + " /tray", RegistryValueKind.String);
-				}
-				else
-				{
-					// Passing false means deleting an absent value raises no exception.
-					key.DeleteValue(_RunRegistryName, false);
+					if (value == true)
+					{
+						// The "/tray" argument matches what StartApplication expects at logon.
+						key.SetValue(_RunRegistryName, System.Windows.Forms.Application.ExecutablePath + " /tray", RegistryValueKind.String);
+					}
+					else
+					{
+						// Passing false means deleting an absent value raises no exception.
+						key.DeleteValue(_RunRegistryName, false);
+					}
 				}
 			}
 		}

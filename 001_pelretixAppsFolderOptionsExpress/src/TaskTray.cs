@@ -190,9 +190,8 @@ namespace pelretix.Apps.FolderOptionsExpress
             _menuItemPref.Click += MenuItemPref_Click;
             _menuItemPref.Text = "Preferences...";
             Font font = _menuItemPref.Font;
+            // Until a font is set the item reads the shared default toolstrip font, so it is kept.
             _menuItemPref.Font = new Font(font, font.Style | FontStyle.Bold);
-            // The new bold font is a copy, so the original can be disposed here.
-            font.Dispose();
 
             _menuItemPref.Image = LoadEmbeddedImage("Settings.png");
 
@@ -346,9 +345,15 @@ namespace pelretix.Apps.FolderOptionsExpress
                                     BitArray itemValue = new BitArray(HexStringToBytes(selectedOptionItem.Value.ToString()));
 
                                     RegistryKey key = Registry.CurrentUser.OpenSubKey(subMenuItem.Option.RegistryPath, false);
-                                    // Unlike the DWord branch there is no fallback here: the key
-                                    // and the value must already exist for a binary option.
-                                    BitArray registoryValue = new BitArray((byte[])key.GetValue(subMenuItem.Option.RegistryName));
+                                    // As in the DWord branch, a missing key or value reads as the
+                                    // configured default. The key is closed before the comparison.
+                                    byte[] defaultValue = HexStringToBytes(subMenuItem.Option.DefaultValue.ToString());
+                                    object currentValue = key != null ? key.GetValue(subMenuItem.Option.RegistryName, defaultValue) : defaultValue;
+                                    if (key != null)
+                                    {
+                                        key.Close();
+                                    }
+                                    BitArray registoryValue = new BitArray((byte[])currentValue);
                                     // A binary item matches when every bit set in its mask is also
                                     // set in the registry value, e.g. item 0x20 against value 0x24
                                     // gives 0x20 after the AND, which equals the item, so it is
@@ -356,8 +361,6 @@ namespace pelretix.Apps.FolderOptionsExpress
                                     // string must encode as many bytes as the stored value.
                                     BitArray maskedValue = new BitArray(itemValue).And(registoryValue);
                                     selectedOptionItem.Checked = maskedValue.Cast<bool>().SequenceEqual(itemValue.Cast<bool>());
-
-                                    key.Close();
                                     break;
                                 }
 
@@ -548,8 +551,9 @@ namespace pelretix.Apps.FolderOptionsExpress
                 key = Registry.CurrentUser.CreateSubKey(menuItem.ParentMenu.Option.RegistryPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
             }
             // The value goes under the parent menu's option, which holds the registry path, name
-            // and kind for all of its items.
-            key.SetValue(menuItem.ParentMenu.Option.RegistryName, option.Value, menuItem.ParentMenu.Option.RegistryKind);
+            // and kind for all of its items; a binary item's hex string is written as its bytes.
+            object value = menuItem.ParentMenu.Option.RegistryKind == RegistryValueKind.Binary ? HexStringToBytes(option.Value.ToString()) : option.Value;
+            key.SetValue(menuItem.ParentMenu.Option.RegistryName, value, menuItem.ParentMenu.Option.RegistryKind);
             key.Close();
 
             RefreshWindowsExplorer();

@@ -70,10 +70,12 @@ namespace pelretix.Tools.RegUsersCleaner
                     // keyPath must start with a backslash, because it is appended directly to the
                     // hive name. For example, "\Software\Foo" gives parent "\Software" and subkey
                     // "Foo", so "S-1-5-21-x" becomes "S-1-5-21-x\Software".
-                    RegistryKey key = Registry.Users.OpenSubKey(subName + parentPath, true);
-                    if (key != null)
+                    using (RegistryKey key = Registry.Users.OpenSubKey(subName + parentPath, true))
                     {
-                        key.DeleteSubKeyTree(subKeyName);
+                        if (key != null)
+                        {
+                            key.DeleteSubKeyTree(subKeyName);
+                        }
                     }
                 }
                 catch
@@ -88,12 +90,14 @@ namespace pelretix.Tools.RegUsersCleaner
             {
                 try
                 {
-                    RegistryKey key = Registry.Users.OpenSubKey(subName + keyPath, true);
-                    if (key != null)
+                    using (RegistryKey key = Registry.Users.OpenSubKey(subName + keyPath, true))
                     {
-                        // Passing false means a hive that lacks the value is skipped without
-                        // throwing.
-                        key.DeleteValue(valueName, false);
+                        if (key != null)
+                        {
+                            // Passing false means a hive that lacks the value is skipped without
+                            // throwing.
+                            key.DeleteValue(valueName, false);
+                        }
                     }
                 }
                 catch
