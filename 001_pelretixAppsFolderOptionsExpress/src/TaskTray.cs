@@ -348,9 +348,10 @@ namespace pelretix.Apps.FolderOptionsExpress
                                     // As in the DWord branch, a missing key or value reads as the
                                     // configured default. The key is closed before the comparison.
                                     byte[] defaultValue = HexStringToBytes(subMenuItem.Option.DefaultValue.ToString());
-                                    object currentValue = key != null ? key.GetValue(subMenuItem.Option.RegistryName, defaultValue) : defaultValue;
+                                    object currentValue = defaultValue;
                                     if (key != null)
                                     {
+                                        currentValue = key.GetValue(subMenuItem.Option.RegistryName, defaultValue);
                                         key.Close();
                                     }
                                     BitArray registoryValue = new BitArray((byte[])currentValue);
