@@ -86,7 +86,7 @@ namespace pelretix.Apps.FolderOptionsExpress
             // Load FolderOptions configuration from embedded file.
             using (StreamReader file = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("pelretix.Apps.FolderOptionsExpress.FolderOptionsConfiguration.xml"), Encoding.UTF8))
             {
-                XElement xElem = XElement.Load((TextReader)file);
+                XElement xElem = XElement.Load(file);
                 XElement xFolderOptions = xElem.Element("pelretix.Apps.FolderOptionsExpress").Element("FolderOptionsConfiguraions");
                 foreach (XElement xFolderOption in xFolderOptions.Elements("FolderOptions"))
                 {
@@ -122,7 +122,7 @@ namespace pelretix.Apps.FolderOptionsExpress
                             string name = xOption.Attribute("name").Value;
                             // An option shows only if its name is in the saved semicolon list;
                             // names are case-sensitive and an empty entry matches nothing named.
-                            bool visible = addedFolderOptionNames.Where(p => xOption.Attribute("name").Value == p).Count() > 0 ? true : false;
+                            bool visible = addedFolderOptionNames.Where(p => xOption.Attribute("name").Value == p).Count() > 0;
                             string type = xOption.Attribute("type").Value;
 
                             // Options of any other type are skipped silently.
@@ -643,7 +643,7 @@ namespace pelretix.Apps.FolderOptionsExpress
             // Broadcast to all top-level windows (HWND_BROADCAST) so Explorer rereads its
             // settings; SMTO_ABORTIFHUNG with a 1000 ms timeout keeps a hung window from blocking
             // the tray thread.
-            User32.SendMessageTimeout((IntPtr)0xFFFF, User32.WM_SETTINGCHANGE, (UIntPtr)0xA204, 0, User32.SendMessageTimeoutFlags.SMTO_ABORTIFHUNG, 0x3E8u, ref lresult);
+            User32.SendMessageTimeout((IntPtr)0xFFFF, User32.WM_SETTINGCHANGE, (UIntPtr)0xA204, 0, User32.SendMessageTimeoutFlags.SMTO_ABORTIFHUNG, 1000u, ref lresult);
             // Order matters: flush pending shell notifications first, then announce an association
             // change and a general change so open Explorer windows repaint with the new option.
             Shell32.SHChangeNotify(Shell32.HChangeNotifyEventID.SHCNE_ALLEVENTS, Shell32.HChangeNotifyFlags.SHCNF_FLUSH, IntPtr.Zero, IntPtr.Zero);

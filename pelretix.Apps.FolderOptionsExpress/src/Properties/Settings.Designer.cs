@@ -9,8 +9,7 @@ namespace pelretix.Apps.FolderOptionsExpress.Properties {
         
         public static Settings Default {
             get {
-                Settings defaultTmp = defaultInstance;
-                return defaultTmp;
+                return defaultInstance;
             }
         }
         
